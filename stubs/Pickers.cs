@@ -184,6 +184,7 @@ namespace iManage.Work.Tools
         protected override bool Fill(JObject store)
         {
             All = store["documents"].Cast<JObject>().ToArray();
+            TypeFilters = TypeFilters ?? new WOpenTypeFilters { new WOpenTypeFilter("All", 0, "") };
             Documents.SelectionMode = MultipleSelection ? SelectionMode.MultiExtended : SelectionMode.One;
             Filter.Items.AddRange(TypeFilters.Select(f => (object)f.Label).ToArray());
             Filter.SelectedIndex = SelectedTypeFilterIndex;
