@@ -63,23 +63,25 @@ namespace ClassLibrary1
         }
         public bool Imanage_SetToken(string strServerUrl, string sToken, string sUserId, string sDomain)
         {
-            // The incoming token and domain are overwritten, and the session created below is not
-            // added to WorkSessions. The dialogs only use sessions in WorkSessions, so they never
-            // see this session.
-            sToken = "";
-            sDomain = "";
             string sTitle = "Imanage_Login!";
             // This shows a modal box with this title on every call before any session is created.
             ShowResult(sTitle);
             string strServer = strServerUrl;
+            IWHostSession hostSession;
             if(string.IsNullOrEmpty(strServer))
             {
-                WHostFactory.CreateEmptySession();
+                hostSession = WHostFactory.CreateEmptySession();
             }
             else
             {
-                WHostFactory.CreateSession(strServer);
+                hostSession = WHostFactory.CreateSession(strServer);
             }
+            // The session takes the token the host already holds, and the dialogs use it from
+            // WorkSessions.
+            hostSession.AuthToken = sToken;
+            hostSession.UserId = sUserId;
+            hostSession.Domain = sDomain;
+            WorkSessions.Add(hostSession);
             return true;
         }
 
@@ -623,16 +625,15 @@ namespace ClassLibrary1
                     }
                 }
                 IWNewProfilePicker picker = WPickerFactory.CreateNewProfilePicker(serverList);
-                // The incoming name is passed as the original document id, not as a file name. The
-                // folder and file name outputs stay empty.
+                // The incoming name is passed as the original document id, not as a file name.
                 picker.OriginalDocumentID = sInitName;
                 if (picker.ShowModal() == DialogResult.Cancel)
                 {
                     return false;
                 }
-                // The token comes from the first session in the list, not the current one. These
-                // differ when more than one server is logged in.
-                sToken = WorkSessions[0].AuthToken;
+                sToken = serverList.CurrentSession.AuthToken;
+                sFolder = picker.SaveLocation.ID;
+                sfileName = (string)(picker.NewDocument.GetValueByName("name"));
             }
             else
             {
