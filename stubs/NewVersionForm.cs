@@ -10,7 +10,7 @@ namespace iwForms
 {
     public class iwNewVersionForm : PickerForm, IWNewVersionPicker
     {
-        readonly TextBox Document = new TextBox { Name = "document", ReadOnly = true };
+        readonly TextBox Document = new TextBox { Name = "document", ReadOnly = true, TabStop = false };
         readonly TextBox Comment = new TextBox { Name = "comment" };
         JObject Original;
         JObject[] Documents;
