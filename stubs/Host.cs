@@ -94,7 +94,11 @@ namespace iManage.Work.Tools.Host
 
         public bool IsServerReachable
         {
-            get { return Store.PathOf(Url) != null && File.Exists(Store.PathOf(Url)); }
+            get
+            {
+                string path = Store.PathOf(Url);
+                return path != null && File.Exists(path);
+            }
         }
 
         public bool Connect()

@@ -115,8 +115,9 @@ namespace Tests
             Assert.Equal("ACTIVE!12.3", (string)output["id"]);
             Assert.Equal("redlined", (string)output["comment"]);
 
-            Assert.False(SaveNewVersion("", f => Host.Click(f, "cancel")));
-            Assert.Equal("", folder);
+            caption = null;
+            Assert.False(SaveNewVersion("", f => { caption = f.Text; Host.Click(f, "cancel"); }));
+            Assert.Null(caption);
         }
 
         [Fact]
