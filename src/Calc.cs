@@ -458,9 +458,10 @@ namespace ClassLibrary1
             }
             else
             {
-                // With no session this shows a message box but still falls through to return true
-                // with empty outputs, unlike the two version methods, which return false.
+                // With no session this shows a message box and returns false, like the two
+                // version methods.
                 ShowResult("error: connection failed", true);
+                return false;
             }
 
             return true;
@@ -611,9 +612,7 @@ namespace ClassLibrary1
             sToken = "";
             sFolder = "";
             sfileName = "";
-            // Unlike the other dialogs, this one checks only for null, not for an empty list. With
-            // no sessions it still builds an empty server list and shows the picker.
-            if (WorkSessions != null)
+            if (WorkSessions != null && WorkSessions.Count > 0)
             {
                 IWPickerServerList serverList = WHostFactory.CreatePickerServerList((WorkSessions.ToArray()));
                 foreach (IWHostSession session in WorkSessions)
@@ -638,6 +637,7 @@ namespace ClassLibrary1
             else
             {
                 ShowResult("error: connection failed", true);
+                return false;
             }
            
             return true;

@@ -135,15 +135,27 @@ namespace Tests
         }
 
         [Fact]
-        public void SaveNewVersionDocDlgWithNobodySignedInShowsAnErrorAndFails()
+        public void DialogsWithNobodySignedInShowAnErrorAndFail()
         {
             Assert.True(calc.Imanage_DisLogin(Host.Store));
-            Assert.False(SaveNewVersion("ACTIVE!12.1", f =>
+            Action<Form> readMessage = f =>
             {
                 // Mono's message box keeps its text in this field.
                 caption = f.Text + ": " + f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
                 f.Close();
-            }));
+            };
+            Assert.False(SaveNewVersion("ACTIVE!12.1", readMessage));
+            Assert.Equal("Result: error: connection failed", caption);
+
+            caption = null;
+            Assert.False(SaveNew(".pdf", readMessage));
+            Assert.Equal("Result: error: connection failed", caption);
+
+            caption = null;
+            using (Host.Drive(readMessage))
+            {
+                Assert.False(calc.Imanage_ShowProfileDlg("ACTIVE!12.1", out token, out folder, out fileName));
+            }
             Assert.Equal("Result: error: connection failed", caption);
         }
     }

@@ -41,14 +41,5 @@ namespace Tests
             }
             Assert.Equal(new[] { second, "F-2", "Lease" }, new[] { token, folder, fileName });
         }
-
-        [Fact]
-        public void ShowProfileDlgWithNobodySignedInFails()
-        {
-            using (Host.Drive(f => Host.Click(f, "action")))
-            {
-                Assert.False(calc.Imanage_ShowProfileDlg("ACTIVE!12.1", out token, out folder, out fileName));
-            }
-        }
     }
 }
