@@ -64,8 +64,8 @@ namespace ClassLibrary1
         public bool Imanage_SetToken(string strServerUrl, string sToken, string sUserId, string sDomain)
         {
             string sTitle = "Imanage_Login!";
-            // This shows a modal box with this title on every call before any session is created.
-            ShowResult(sTitle);
+            // No box is shown: it would block the host's thread on every call.
+            ShowResult(sTitle, false);
             string strServer = strServerUrl;
             IWHostSession hostSession;
             if(string.IsNullOrEmpty(strServer))
@@ -584,9 +584,12 @@ namespace ClassLibrary1
                     return false;
                 }
 
-                // The ?. only guards against a null collection. Taking element 0 still assumes at
-                // least one document was selected once the dialog did not return Cancel.
-                WObject document = picker.SelectedDocuments?[0];
+                // A null collection or no selected document returns false, as Cancel does.
+                WObject document = picker.SelectedDocuments?.FirstOrDefault();
+                if (document == null)
+                {
+                    return false;
+                }
                 sDocID = document.ID;
                 strDatabase = (string)(document.GetValueByName("database"));
                 sAuthor = (string)(document.GetValueByName("author"));
@@ -645,8 +648,8 @@ namespace ClassLibrary1
 
 
         /// <summary>
-        /// The showMessageBox parameter defaults to true, so every call shows a modal box titled
-        /// "Result" and blocks the calling thread until it is closed.
+        /// The showMessageBox parameter defaults to true, so a call that leaves it out shows a modal
+        /// box titled "Result" and blocks the calling thread until it is closed.
         /// </summary>
         private void ShowResult(string text, bool showMessageBox = true)
         {

@@ -11,10 +11,7 @@ namespace Tests
         [Fact]
         public void SetTokenHandsTheHostsTokenToTheDialogs()
         {
-            using (Host.Drive(f => f.Close()))
-            {
-                Assert.True(calc.Imanage_SetToken(Host.Store, "tok-1", "carl", "LAW"));
-            }
+            Assert.True(calc.Imanage_SetToken(Host.Store, "tok-1", "carl", "LAW"));
             using (Host.Drive(f =>
             {
                 Host.Get<System.Windows.Forms.ListBox>(f, "documents").SelectedIndex = 0;
