@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
-using System.Security.Policy;
 using System.Windows.Forms;
 using iManage.Work.Tools;
 using iManage.Work.Tools.Host;
@@ -108,7 +107,7 @@ namespace ClassLibrary1
             // failed, Guid.Empty would be passed to the OAuth session factories.
             const string SESSION_TYPE_ID = "1D73CB6E-4B7B-43EE-A629-F79BD19C14D0";
             Guid SESSION_TYPE_GUID = Guid.Empty;
-            System.Guid.TryParse(SESSION_TYPE_ID.Trim(), out SESSION_TYPE_GUID);
+            Guid.TryParse(SESSION_TYPE_ID, out SESSION_TYPE_GUID);
 
             IWHostSession2 hostSession2;
             string strServer = strServerUrl;
@@ -151,7 +150,6 @@ namespace ClassLibrary1
             else
             {
                 int nLastErrCode = hostSession2.LastErrorCode;
-                string sLastErr = hostSession2.LastError;
                 // Only codes 1 and 501 from the cacheable session lead to a retry with a plain
                 // session. Any other code is returned as is, together with that session's
                 // LastError.
@@ -180,16 +178,13 @@ namespace ClassLibrary1
                         sCustomerRestEndPoint = "";
                         return true;
                     }
-                    string sLastErr2 = hostSession.LastError;
-                    int nLastErr2Code = hostSession.LastErrorCode;
-                    sLastError = sLastErr2;
-                    iError = nLastErr2Code;
+                    sLastError = hostSession.LastError;
+                    iError = hostSession.LastErrorCode;
                     return false;
                 }
                 else
                 {
-                    string sLastError2 = hostSession2.LastError;
-                    sLastError = sLastError2;
+                    sLastError = hostSession2.LastError;
                     iError = nLastErrCode;
                     return false;
                 }
