@@ -230,7 +230,7 @@ namespace ClassLibrary1
             strCurrentServer = "";
             if (WorkSessions != null && WorkSessions.Count > 0)
             {
-                IWPickerServerList serverList = WHostFactory.CreatePickerServerList((WorkSessions.ToArray()));
+                IWPickerServerList serverList = WHostFactory.CreatePickerServerList(WorkSessions.ToArray());
                 foreach (IWHostSession session in WorkSessions)
                 {
                     // Matching is exact and case-sensitive string equality. If nothing matches,
@@ -264,33 +264,33 @@ namespace ClassLibrary1
                 {
                     case 1: //公共类型 
                         {
-                            openTypeFilters.Add(new WOpenTypeFilter(("ALL (*.*)"), 0, ""));
-                            openTypeFilters.Add(new WOpenTypeFilter(("EvviriaPDFEditor PDF"), 1, ("ACROBAT")));
+                            openTypeFilters.Add(new WOpenTypeFilter("ALL (*.*)", 0, ""));
+                            openTypeFilters.Add(new WOpenTypeFilter("EvviriaPDFEditor PDF", 1, "ACROBAT"));
                         }
                         break;
                     case 2: //单选
                         {
-                            openTypeFilters.Add(new WOpenTypeFilter(string.Format("{0} @ {1}|{2}", "EvviriaPDFEditor PDF", 0, ("ACROBAT"))));
+                            openTypeFilters.Add(new WOpenTypeFilter(string.Format("{0} @ {1}|{2}", "EvviriaPDFEditor PDF", 0, "ACROBAT")));
                         }
                         break;
                     case 3: //EXCEL
                         {
-                            openTypeFilters.Add(new WOpenTypeFilter(("Microsoft Excel"), 0, ("EXCEL,EXCELX,EXCELXT,XLSM,XLSB,XLAM,XLTX,XLTM,XLT,MHT,XLA,XLM,XLW,ODC,ODS")));
+                            openTypeFilters.Add(new WOpenTypeFilter("Microsoft Excel", 0, "EXCEL,EXCELX,EXCELXT,XLSM,XLSB,XLAM,XLTX,XLTM,XLT,MHT,XLA,XLM,XLW,ODC,ODS"));
                         }
                         break;
                     case 4: //PPT
                         {
-                            openTypeFilters.Add(new WOpenTypeFilter(("Microsoft PowerPoint"), 0, ("PPTX,PPT,PPTM,PPSX,PPS,PPSM,POTX,POT,POTM,ODP,PPTXT")));
+                            openTypeFilters.Add(new WOpenTypeFilter("Microsoft PowerPoint", 0, "PPTX,PPT,PPTM,PPSX,PPS,PPSM,POTX,POT,POTM,ODP,PPTXT"));
                         }
                         break;
                     case 5: //项目
                         {
-                            openTypeFilters.Add(new WOpenTypeFilter(("EvviriaPDFEditor Binder Project"), 0, ("bdrzip")));
+                            openTypeFilters.Add(new WOpenTypeFilter("EvviriaPDFEditor Binder Project", 0, "bdrzip"));
                         }
                         break;
                     case 6: //快捷方式   bdrlink
                         {
-                            openTypeFilters.Add(new WOpenTypeFilter(("EvviriaPDFEditor Binder Link"), 0, ("bdrlink")));
+                            openTypeFilters.Add(new WOpenTypeFilter("EvviriaPDFEditor Binder Link", 0, "bdrlink"));
                         }
                         break;
                 }
@@ -373,7 +373,7 @@ namespace ClassLibrary1
             strCurrentServer = "";
             if (WorkSessions != null && WorkSessions.Count > 0)
             {
-                IWPickerServerList serverList = WHostFactory.CreatePickerServerList((WorkSessions.ToArray()));
+                IWPickerServerList serverList = WHostFactory.CreatePickerServerList(WorkSessions.ToArray());
                 foreach (IWHostSession session in WorkSessions)
                 {
                     if (session.Url == CurrentServer)
@@ -479,7 +479,7 @@ namespace ClassLibrary1
             strOutputParamsAsJSON = "";
             if (WorkSessions != null && WorkSessions.Count > 0)
             {
-                IWPickerServerList serverList = WHostFactory.CreatePickerServerList((WorkSessions.ToArray()));
+                IWPickerServerList serverList = WHostFactory.CreatePickerServerList(WorkSessions.ToArray());
                 foreach (IWHostSession session in WorkSessions)
                 {
                     if (session.Url == CurrentServer)
@@ -521,7 +521,7 @@ namespace ClassLibrary1
                 // The picker is cast to the concrete form type to read OutputParamsAsJSON, which
                 // the interface does not expose. This works only while the factory returns that
                 // form type.
-                iwNewVersionForm newVersionForm = (iwNewVersionForm)(object)picker;
+                iwNewVersionForm newVersionForm = (iwNewVersionForm)picker;
                 strOutputParamsAsJSON = newVersionForm.OutputParamsAsJSON;
                 //服务器地址 域名 token UserID
                 strDomain = serverList.CurrentSession.Domain;
@@ -553,7 +553,7 @@ namespace ClassLibrary1
             strCurrentServer = "";
             if (WorkSessions != null && WorkSessions.Count > 0)
             {
-                IWPickerServerList serverList = WHostFactory.CreatePickerServerList((WorkSessions.ToArray()));
+                IWPickerServerList serverList = WHostFactory.CreatePickerServerList(WorkSessions.ToArray());
                 foreach (IWHostSession session in WorkSessions)
                 {
                     if (session.Url == CurrentServer)
@@ -612,7 +612,7 @@ namespace ClassLibrary1
             sfileName = "";
             if (WorkSessions != null && WorkSessions.Count > 0)
             {
-                IWPickerServerList serverList = WHostFactory.CreatePickerServerList((WorkSessions.ToArray()));
+                IWPickerServerList serverList = WHostFactory.CreatePickerServerList(WorkSessions.ToArray());
                 foreach (IWHostSession session in WorkSessions)
                 {
                     if (session.Url == CurrentServer)
