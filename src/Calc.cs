@@ -301,10 +301,10 @@ namespace ClassLibrary1
                 picker.MultipleSelection = bMultipleSelection;
                 if (bSelect)
                 {
-                    string sCaption1 = "Select the file to update [";
-                    sCaption1 += serverList.CurrentSession.Domain;
-                    sCaption1 += "]";
-                    picker.Caption = sCaption1;
+                    string sCaption = "Select the file to update [";
+                    sCaption += serverList.CurrentSession.Domain;
+                    sCaption += "]";
+                    picker.Caption = sCaption;
                 }
                 else
                 {
@@ -567,10 +567,10 @@ namespace ClassLibrary1
                 // document to update, so multiple selection is turned off.
                 picker.UrlRoute = "/dialogs/file-picker/";
                 picker.MultipleSelection = false;
-                string sCaption1 = "Select the file to update [";
-                sCaption1 += serverList.CurrentSession.Domain;
-                sCaption1 += "]";
-                picker.Caption = sCaption1;
+                string sCaption = "Select the file to update [";
+                sCaption += serverList.CurrentSession.Domain;
+                sCaption += "]";
+                picker.Caption = sCaption;
                 picker.SetAction(new WAction("Save", 100));
                
 
